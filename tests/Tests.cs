@@ -39,6 +39,7 @@ namespace dummyReader.Tests
             Assert.Equal("[A]\nx=eight\nRead Interval=yes\n\n[B]\nx=2\n", File.ReadAllText(path));
             Assert.Equal(8, ini.ReadValue("A", "x", 8));
             Assert.True(ini.ReadValue("A", "Read Interval", true));
+            File.Delete(path);
         }
     }
 

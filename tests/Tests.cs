@@ -69,9 +69,8 @@ namespace dummyReader.Tests
             new Player().Dispose();
             var cg = new CG();
             cg.UpdateBug("1:00:00 PM", "Asia/Tokyo");
-            string report = "UpdateBug() thread: Couldn't connect to Chameleon Web Server";
             Thread.Sleep(1000);
-            Assert.Contains(report, File.ReadAllText(errorsLog));
+            Assert.Contains("UpdateBug() thread: Couldn't connect to Chameleon Web Server", File.ReadAllText(errorsLog));
 
             using (var player = new Player(Globals.playerPort))
             {

@@ -17,8 +17,8 @@ namespace dummyReader
         private ChameleonClient _client;
 
         /// <summary>
-        /// The lock covers only reading or writing the field. The state check, Abort and reconnect
-        /// in the worker methods run outside it, so each of those steps reads the property again.
+        /// The lock covers reading or writing the field, and the state check, Abort and reconnect
+        /// in the worker methods, so that no two threads replace the client at once.
         /// </summary>
         private ChameleonClient client
         {
@@ -93,18 +93,19 @@ namespace dummyReader
             {
                 // A WCF channel that has faulted or closed cannot be reopened. It is aborted and
                 // replaced with a new client instead.
-                if (client.State != CommunicationState.Opened)
-                {
-                    client.Abort();
-                    client = ChameleonClient.CreateTcpClient(this, Globals.playerIP, Globals.playerPort);
-                    // One reconnect attempt is made per call. If it fails, the call is logged and
-                    // skipped.
+                lock (locker)
                     if (client.State != CommunicationState.Opened)
                     {
-                        ErrorLog.Log(ErrorLogType.Report, "SetOnline() thread: Couldn't connect to Chameleon Web Server");
-                        return;
+                        client.Abort();
+                        client = ChameleonClient.CreateTcpClient(this, Globals.playerIP, Globals.playerPort);
+                        // One reconnect attempt is made per call. If it fails, the call is logged and
+                        // skipped.
+                        if (client.State != CommunicationState.Opened)
+                        {
+                            ErrorLog.Log(ErrorLogType.Report, "SetOnline() thread: Couldn't connect to Chameleon Web Server");
+                            return;
+                        }
                     }
-                }
 
                 // The project is loaded on every call before the asset goes on air.
                 client.LoadProject(project);
@@ -120,16 +121,17 @@ namespace dummyReader
         {
             try
             {
-                if (client.State != CommunicationState.Opened)
-                {
-                    client.Abort();
-                    client = ChameleonClient.CreateTcpClient(this, Globals.playerIP, Globals.playerPort);
+                lock (locker)
                     if (client.State != CommunicationState.Opened)
                     {
-                        ErrorLog.Log(ErrorLogType.Report, "UpdateBug() thread: Couldn't connect to Chameleon Web Server");
-                        return;
+                        client.Abort();
+                        client = ChameleonClient.CreateTcpClient(this, Globals.playerIP, Globals.playerPort);
+                        if (client.State != CommunicationState.Opened)
+                        {
+                            ErrorLog.Log(ErrorLogType.Report, "UpdateBug() thread: Couldn't connect to Chameleon Web Server");
+                            return;
+                        }
                     }
-                }
 
                 client.Update(project, scene, content);
             }
@@ -144,16 +146,17 @@ namespace dummyReader
             try
             {
                 if (client == null) return;
-                if (client.State != CommunicationState.Opened)
-                {
-                    client.Abort();
-                    client = ChameleonClient.CreateTcpClient(this, Globals.playerIP, Globals.playerPort);
+                lock (locker)
                     if (client.State != CommunicationState.Opened)
                     {
-                        ErrorLog.Log(ErrorLogType.Report, "SetOffline() thread: Couldn't connect to Chameleon Web Server");
-                        return;
+                        client.Abort();
+                        client = ChameleonClient.CreateTcpClient(this, Globals.playerIP, Globals.playerPort);
+                        if (client.State != CommunicationState.Opened)
+                        {
+                            ErrorLog.Log(ErrorLogType.Report, "SetOffline() thread: Couldn't connect to Chameleon Web Server");
+                            return;
+                        }
                     }
-                }
 
                 client.SetOffline(project, scene);
             }

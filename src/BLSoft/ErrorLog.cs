@@ -10,7 +10,7 @@ namespace BLSoft
     }
 
     /// <summary>
-    /// Appends a line a message to errors.log beside settings.ini, from several threads at once.
+    /// Appends a message as a line to errors.log beside settings.ini, from several threads at once.
     /// </summary>
     public static class ErrorLog
     {

@@ -43,7 +43,7 @@ namespace Chameleon.API
             }
             catch (SocketException)
             {
-                // State stays Faulted; CG checks it right after.
+                // State stays Faulted.
             }
             return client;
         }

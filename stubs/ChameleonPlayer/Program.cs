@@ -18,7 +18,6 @@ namespace ChameleonPlayer
             while (true)
             {
                 TcpClient connection = listener.AcceptTcpClient();
-                // A connection that the client drops ends its task.
                 Task.Run(() =>
                 {
                     var reader = new StreamReader(connection.GetStream());

@@ -62,17 +62,16 @@ namespace dummyReader
         {
             BLSoft.IniFile data = new BLSoft.IniFile(settingsINI);
 
-            // Casting to object keeps every value on the same WriteValue call whatever its type.
-            data.WriteValue("Player", "IP", (object)playerIP);
-            data.WriteValue("Player", "Port", (object)playerPort);
+            data.WriteValue("Player", "IP", playerIP);
+            data.WriteValue("Player", "Port", playerPort);
 
-            data.WriteValue("Clock", "Channel", (object)channel);
-            data.WriteValue("Clock", "Project", (object)project);
-            data.WriteValue("Clock", "Scene", (object)scene);
-            data.WriteValue("Clock", "Timezones", (object)timezones);
-            data.WriteValue("Clock", "Format", (object)clockFormat);
-            data.WriteValue("Clock", "Read Interval", (object)clockInterval);
-            data.WriteValue("Clock", "Enabled", (object)enabled);
+            data.WriteValue("Clock", "Channel", channel);
+            data.WriteValue("Clock", "Project", project);
+            data.WriteValue("Clock", "Scene", scene);
+            data.WriteValue("Clock", "Timezones", timezones);
+            data.WriteValue("Clock", "Format", clockFormat);
+            data.WriteValue("Clock", "Read Interval", clockInterval);
+            data.WriteValue("Clock", "Enabled", enabled);
         }
     }
 }
